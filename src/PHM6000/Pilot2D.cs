@@ -153,7 +153,7 @@ namespace QuabeTix.PHM6000
         public static extern void RegisterShowInfoCallback(IntPtr pHandle, ShowInfo callback);
 
         [DllImport("Pilot2D.dll", CallingConvention = CallingConvention.StdCall)]
-        public static extern void RegisterShowObjectInfoCallback(IntPtr pHandle, ShowInfo callback);
+        public static extern void RegisterShowObjectInfoCallback(IntPtr pHandle, ShowObjectInfo callback);
 
         [DllImport("Pilot2D.dll", CallingConvention = CallingConvention.StdCall)]
         public static extern BITMAPINFO GetImageBITMAPINFO(IntPtr pHandle);
