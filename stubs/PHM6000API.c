@@ -172,7 +172,8 @@ void SetTransformParameter(Camera *c, float fAngle, int xOffset, int yOffset, in
     debug(c, "transform parameters set");
 }
 
-#define CALL(f, ...) do { if (f) f(__VA_ARGS__); } while (0)
+/* Calls a table entry that was filled, for a viewer handle that is not zero. */
+#define CALL(f, h, ...) do { if (f && h) f(h, ##__VA_ARGS__); } while (0)
 
 static void zRange(Camera *c, float *mn, float *mx)
 {
@@ -217,7 +218,7 @@ static int takeScan(Camera *c, uint8_t *block)
         CALL(f->ClearPCLPoints, c->h3d);
         for (int i = 0; i < c->nLines; i++)
             CALL(f->AddZAPoints, c->h3d, (LBPointZA *)(c->lines[i] + 1), c->lines[i]->nPointCount, c->lines[i]->fPitchX, c->lines[i]->fPitchY, 1);
-        if (f->GetPointCloudBound && f->GetPointCloudBound(c->h3d, mn, mx) == 0)
+        if (c->h3d && f->GetPointCloudBound && f->GetPointCloudBound(c->h3d, mn, mx) == 0)
             CALL(f->SetLookUpTableRange, c->h3d, mn[2], mx[2]);
         CALL(f->UpdatePCLPointColors, c->h3d, "z");
         CALL(f->ShowLookUpTable, c->h3d, 0.9, 0, 0.08, 0.35);
@@ -249,7 +250,7 @@ int StartAcquisition(Camera *c, int motor_direction, int move_steps, double move
     uint8_t *block;
     if (!c->connected || move_steps < 0) return -1;
     debug(c, "acquisition started");
-    CALL(c->startMotor, motor_direction, move_steps, move_speed);
+    if (c->startMotor) c->startMotor(motor_direction, move_steps, move_speed);
     block = calloc(1, sizeof(LB3dFileHeadInfo) + lineSize * move_steps);
     *(LB3dFileHeadInfo *)block = (LB3dFileHeadInfo){ (uint32_t)(lineSize * move_steps), (uint32_t)move_steps, 1, 0 };
     for (int i = 0; i < move_steps; i++) {
@@ -263,10 +264,10 @@ int StartAcquisition(Camera *c, int motor_direction, int move_steps, double move
             p[j] = (LBPointZA){ bar ? (float)(v[I_HEIGHT] / 2) : 0, 0, 0, 0, bar ? 200 : 100 };
         }
     }
-    CALL(c->stopMotor);
+    if (c->stopMotor) c->stopMotor();
     takeScan(c, block);
-    CALL(c->za, c->zaInstance, c->points, c->nPoints);
-    CALL(c->completed, c->completedInstance, 1);
+    if (c->za) c->za(c->zaInstance, c->points, c->nPoints);
+    if (c->completed) c->completed(c->completedInstance, 1);
     return 0;
 }
 
