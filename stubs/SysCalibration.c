@@ -61,6 +61,7 @@ static struct {
     LBPointCloudDataXYZ *inlierXYZ, *source;
 } inst;
 
+/* The sensor that a call names; it stays the current one for the calls that name none. */
 #define SENSOR(i, fail) Sensor *s = sensor(i); if (!s) return fail
 static Sensor *sensor(int i)
 {
