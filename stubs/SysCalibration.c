@@ -292,15 +292,22 @@ float CalcIntercept(void *h, int i, float *theta)
     return (float)b;
 }
 
+/* The lowest and highest z of an XZ line (infinite bounds when it is empty). */
+static void zSpan(const LBLineDataXZ *l, double *mn, double *mx)
+{
+    *mn = INFINITY; *mx = -INFINITY;
+    for (uint32_t j = 0; j < l->nPointCount; j++) {
+        *mn = fmin(*mn, l->data[j].z);
+        *mx = fmax(*mx, l->data[j].z);
+    }
+}
+
 float MeasureDistance(void *h)
 {
     Sensor *s = &inst.s[inst.cur];
-    float mn = INFINITY, mx = -INFINITY;
-    for (uint32_t j = 0; j < s->line.nPointCount; j++) {
-        mn = fminf(mn, s->line.data[j].z);
-        mx = fmaxf(mx, s->line.data[j].z);
-    }
-    return s->line.nPointCount ? mx - mn : 0;
+    double mn, mx;
+    zSpan(&s->line, &mn, &mx);
+    return s->line.nPointCount ? (float)(mx - mn) : 0;
 }
 
 float MeasureMaxDistance(void *h)
@@ -318,16 +325,10 @@ float MeasureMaxDistance(void *h)
 void GetLineParamInfo(void *h, char *szParamInfo)
 {
     Sensor *s = &inst.s[inst.cur];
-    double k, b, mn = INFINITY, mx = -INFINITY, dmn = INFINITY, dmx = -INFINITY;
+    double k, b, mn, mx, dmn, dmx;
     fitLine(s, &k, &b);
-    for (uint32_t j = 0; j < inst.inlierXZ.nPointCount; j++) {
-        mn = fmin(mn, inst.inlierXZ.data[j].z);
-        mx = fmax(mx, inst.inlierXZ.data[j].z);
-    }
-    for (uint32_t j = 0; j < s->line.nPointCount; j++) {
-        dmn = fmin(dmn, s->line.data[j].z);
-        dmx = fmax(dmx, s->line.data[j].z);
-    }
+    zSpan(&inst.inlierXZ, &mn, &mx);
+    zSpan(&s->line, &dmn, &dmx);
     /* minZ maxZ region(4) dataMinZ dataMaxZ modelCoig maxModelAngle minModelAngle centerAngle
        maxCenterAngle minCenterAngle maxAngle minAngle distance maxDistance angle1 angle2 surface */
     sprintf(szParamInfo, "%g\t%g\t%g\t%g\t%g\t%g\t%g\t%g\t0\t0\t0\t%g\t0\t0\t0\t0\t%g\t%g\t0\t0\t0",

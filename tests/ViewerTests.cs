@@ -12,10 +12,12 @@ public unsafe class ViewerTests : IDisposable
 
     public void Dispose() => PclEntry.DestroyPCLWindow(w);
 
-    double[] Bound()
+    double[] Bound() => Bound(w);
+
+    static double[] Bound(IntPtr window)
     {
         var min = new double[3]; var max = new double[3];
-        Assert.Equal(0, PclEntry.GetPointCloudBound(w, ref min[0], ref max[0]));
+        Assert.Equal(0, PclEntry.GetPointCloudBound(window, ref min[0], ref max[0]));
         return new[] { min[0], min[1], min[2], max[0], max[1], max[2] };
     }
 
@@ -63,10 +65,9 @@ public unsafe class ViewerTests : IDisposable
         Assert.Equal(0, PclEntry.SavePointsToFile(w, Util.Z(file)));
         IntPtr other = PclEntry.CreatePCLWindow(IntPtr.Zero);
         Assert.Equal(0, PclEntry.LoadPointsFromFile(other, Util.Z(file)));
-        var min = new double[3]; var max = new double[3];
-        PclEntry.GetPointCloudBound(other, ref min[0], ref max[0]);
+        double[] bound = Bound(other);
         PclEntry.DestroyPCLWindow(other);
-        Assert.Equal(new double[] { -4, 2, 3, 1.5, 5, 6.25 }, new[] { min[0], min[1], min[2], max[0], max[1], max[2] });
+        Assert.Equal(new double[] { -4, 2, 3, 1.5, 5, 6.25 }, bound);
     }
 
     [Fact] // V4
