@@ -515,9 +515,37 @@ int PointsMerge(void *h, const LBPointXZ *in1, int n1, const LBPointXZ *in2, int
     return n1 + n2;
 }
 
-/* These take their output by value, so nothing reaches the caller but the status. */
-int PointsRotationAndTranslation(void *h, int i, LBLineDataXYZ in, LBLineDataXYZ out) { return 1; }
-int PointsResampling(void *h, LBCalibrationData in, LBCalibrationData out) { return 1; }
+/* XYZ points: x, z as PointsRotationAndTranslation2D moves them, y by TransInfo.y. */
+int PointsRotationAndTranslation(void *h, int i, LBLineDataXYZ in, LBLineDataXYZ *out)
+{
+    LBPointXZ xz[MAX_POINTS] = { { 0 } };
+    for (uint32_t j = 0; j < in.nPointCount; j++) xz[j] = (LBPointXZ){ in.data[j].x, in.data[j].z };
+    if (PointsRotateAndMove2D(h, i, xz, xz, in.nPointCount, 0) < 0) return 0;
+    for (uint32_t j = 0; j < in.nPointCount; j++)
+        out->data[j] = (LBPointXYZ){ xz[j].x, in.data[j].y + inst.s[i].trans.y, xz[j].z };
+    out->nPointCount = in.nPointCount;
+    return 1;
+}
+
+/* The step of width xRate that point j's x falls in; each point its own step when xRate is 0. */
+static double step(const LBPointXYZ *p, uint32_t j, float xRate) { return xRate ? floor(p[j].x / xRate) : j; }
+
+/* One point, the mean, for each run of consecutive points in one step of the current sensor's xRate. */
+int PointsResampling(void *h, LBCalibrationData in, LBCalibrationData *out)
+{
+    const LBPointXYZ *p = in.LineData.data;
+    float rate = inst.s[inst.cur].xRate;
+    uint32_t n = 0, k;
+    for (uint32_t j = 0; j < in.LineData.nPointCount; j = k) {
+        double x = 0, y = 0, z = 0;
+        for (k = j; k < in.LineData.nPointCount && step(p, k, rate) == step(p, j, rate); k++) {
+            x += p[k].x; y += p[k].y; z += p[k].z;
+        }
+        out->LineData.data[n++] = (LBPointXYZ){ (float)(x / (k - j)), (float)(y / (k - j)), (float)(z / (k - j)) };
+    }
+    out->nCount = out->LineData.nPointCount = n;
+    return 1;
+}
 
 /* ---- maps: the cloud's points by lines ---- */
 

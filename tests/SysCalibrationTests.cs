@@ -180,7 +180,7 @@ public unsafe class SysCalibrationTests : IDisposable
     [Fact] // C5
     public void PointTransformsRotateAndMove()
     {
-        SysCalibration.SetTransInfo(h, 0, new TRANS_INFO { x = 1, z = 2, yAngle = 90 });
+        SysCalibration.SetTransInfo(h, 0, new TRANS_INFO { x = 1, y = 5, z = 2, yAngle = 90 });
         IntPtr input = XZ(1, 0, 0, 1), output = XZ(), back = XZ();
         Assert.True(SysCalibration.PointsRotationAndTranslation2D(h, 0, input, output));
         Assert.Equal(new[] { 1f, 3f, 0f, 2f }, ReadXZ(output), new Tol());
@@ -205,10 +205,20 @@ public unsafe class SysCalibrationTests : IDisposable
         fixed (LBPointXZ* a = new[] { new LBPointXZ { x = 1 } }, b = new[] { new LBPointXZ { x = 2 }, new LBPointXZ { x = 3 } }, m = merged)
             Assert.Equal(3, SysCalibration.PointsMerge(h, (IntPtr)a, 1, (IntPtr)b, 2, (IntPtr)m, 3));
         Assert.Equal(new[] { 1f, 2f, 3f }, merged.Select(q => q.x));
-        var line = new LBLineDataXYZ { data = new LBPointXYZ[4096] };
-        var cal = new LBCalibrationData { LineData = line };
-        Assert.True(SysCalibration.PointsRotationAndTranslation(h, 0, line, line));
-        Assert.True(SysCalibration.PointsResampling(h, cal, cal));
+        var line = new LBLineDataXYZ { nPointCount = 4, data = new LBPointXYZ[4096] };
+        line.data[0] = new LBPointXYZ { x = 1, y = 4 };
+        line.data[1] = new LBPointXYZ { x = 0.5f, y = 2, z = 4 };
+        line.data[2] = new LBPointXYZ { x = 1.5f };
+        line.data[3] = new LBPointXYZ { x = 0.2f };
+        var xyz = new LBLineDataXYZ { data = new LBPointXYZ[4096] };
+        Assert.True(SysCalibration.PointsRotationAndTranslation(h, 0, line, ref xyz));
+        Assert.Equal((4u, 1f, 9f, 3f), (xyz.nPointCount, xyz.data[0].x, xyz.data[0].y, xyz.data[0].z), new Tol());
+        SysCalibration.SetRate(h, 0, 1, 0);
+        line.data[0].x = 0.9f;
+        var cal = new LBCalibrationData { LineData = xyz };
+        Assert.True(SysCalibration.PointsResampling(h, new LBCalibrationData { LineData = line }, ref cal));
+        Assert.Equal((3, 3u, 0.7f, 3f, 2f, 0.2f), (cal.nCount, cal.LineData.nPointCount, cal.LineData.data[0].x,
+            cal.LineData.data[0].y, cal.LineData.data[0].z, cal.LineData.data[2].x), new Tol());
     }
 
     [Fact] // C6
@@ -260,6 +270,9 @@ public unsafe class SysCalibrationTests : IDisposable
         IntPtr output = XZ();
         Assert.Equal(1, SysCalibration.PointsRotateAndTrans2D(h, 0, XZ(1, float.NaN, 2, 3), output, 1));
         Assert.Equal(new[] { 2f, 3f }, ReadXZ(output));
+        var xyz = new LBLineDataXYZ { nPointCount = 7, data = new LBPointXYZ[4096] };
+        Assert.False(SysCalibration.PointsRotationAndTranslation(h, 8, new LBLineDataXYZ { data = new LBPointXYZ[4096] }, ref xyz));
+        Assert.Equal(7u, xyz.nPointCount);
     }
 
     /// <summary>Compares numbers, tuples of numbers and number lists to 1e-4.</summary>

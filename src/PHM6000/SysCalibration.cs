@@ -335,7 +335,7 @@ namespace QuabeTix.PHM6000
         /// <param name="Output">转换后的点</param>
         /// <returns>TRUE：转换成功，FALSE：转换失败</returns>
         [DllImport("SysCalibration.dll", EntryPoint = "PointsRotationAndTranslation", CallingConvention = CallingConvention.StdCall)]
-        public static extern bool PointsRotationAndTranslation(IntPtr pHandle, Int32 nSensorIndex, LBLineDataXYZ Input, LBLineDataXYZ Output);
+        public static extern bool PointsRotationAndTranslation(IntPtr pHandle, Int32 nSensorIndex, LBLineDataXYZ Input, ref LBLineDataXYZ Output);
 
         /// <summary>
         /// XZ根据分辨率来desample重采样
@@ -344,7 +344,7 @@ namespace QuabeTix.PHM6000
         /// <param name="Input">输入点云数据</param>
         /// <param name="Output">输出的desample之后的点云数据</param>
         [DllImport("SysCalibration.dll", EntryPoint = "PointsResampling", CallingConvention = CallingConvention.StdCall)]
-        public static extern bool PointsResampling(IntPtr pHandle, LBCalibrationData Input, LBCalibrationData Output);
+        public static extern bool PointsResampling(IntPtr pHandle, LBCalibrationData Input, ref LBCalibrationData Output);
 
         /// <summary>
         /// 以传感器安装位置为原点，将点转换使之与传感器的安装角度对应
