@@ -15,7 +15,7 @@ namespace QuabeTix
         /// to handle it.
         /// </summary>
         [DllImport("user32.dll")]
-        public static extern bool PostMessage(IntPtr hWnd, uint Msg, ushort wParam, ulong lParam);
+        public static extern bool PostMessage(IntPtr hWnd, uint Msg, IntPtr wParam, IntPtr lParam);
 
         /// <summary>
         /// Creates the viewer inside the given host window handle and returns the instance pointer
