@@ -37,6 +37,10 @@ public unsafe class ProfilerTests : IDisposable
         Assert.Equal(0, PHM6000Profiler.GetCameraAddress(cam, 0, addr, ref port));
         Assert.Equal((info.szModuleType, info.szSerialNumber, info.szIpAddress, info.nPort), (Util.Str(type), Util.Str(sn), Util.Str(addr), port));
         Assert.Equal(("127.0.0.1", 5020), (info.szIpAddress, info.nPort));
+        var text = new System.Text.StringBuilder(16);
+        port = 0;
+        Assert.Equal(0, PHM6000Profiler.GetCameraAddress(cam, 0, text, ref port));
+        Assert.Equal(("127.0.0.1", 5020), (text.ToString(), port));
     }
 
     [Fact] // P2
@@ -141,6 +145,7 @@ public unsafe class ProfilerTests : IDisposable
         Assert.Equal((0f, 100, 5f, 200), (line.data[20].z, line.data[20].alpha, line.data[21].z, line.data[21].alpha));
         Assert.Equal(0u, PHM6000Profiler.ConvertToLBLineDataZA(PHM6000Profiler.GetLineDataByEncoder(cam, 5)).info.nLineIndex);
         Assert.Equal(IntPtr.Zero, PHM6000Profiler.GetLineDataByIndex(cam, 6u));
+        Assert.Equal(IntPtr.Zero, PHM6000Profiler.GetLineDataByIndex(cam, (1UL << 32) + 2));
         Assert.Equal(0, PHM6000Profiler.GetRawImage(cam, out IntPtr raw, out w, out h));
         Assert.Equal((64, 256, 255, 255, 0), (w, h, (int)Marshal.ReadByte(raw, 0), (int)Marshal.ReadByte(raw, 128 * 64 + 32), (int)Marshal.ReadByte(raw, 32)));
     }

@@ -40,10 +40,10 @@ namespace QuabeTix.PHM6000
 
         /// <summary>
         /// This overload shares its name with the buffer-filling overload above, but here the
-        /// address and port are passed in as values rather than read back.
+        /// address is read back into a StringBuilder, whose capacity must hold it.
         /// </summary>
         [DllImport("PHM6000API", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Ansi)]
-        public static extern int GetCameraAddress(IntPtr pHandle, string szAddress, int nPort);
+        public static extern int GetCameraAddress(IntPtr pHandle, int nlndex, System.Text.StringBuilder szAddress, ref int nPort);
 
         /// <summary>
         /// This overload takes the address as a raw pointer to a zero-terminated string that the
@@ -219,10 +219,13 @@ namespace QuabeTix.PHM6000
 
         /// <summary>
         /// This ulong overload and the uint overload above resolve by argument type, so a uint
-        /// argument chooses the first one.
+        /// argument chooses the first one. The native index is 32-bit, so a larger index finds no
+        /// line.
         /// </summary>
-        [DllImport("PHM6000API", CallingConvention = CallingConvention.StdCall)]
-        public static extern IntPtr GetLineDataByIndex(IntPtr pHandle, ulong nIndex);
+        public static IntPtr GetLineDataByIndex(IntPtr pHandle, ulong nIndex)
+        {
+            return nIndex > uint.MaxValue ? IntPtr.Zero : GetLineDataByIndex(pHandle, (uint)nIndex);
+        }
 
         [DllImport("PHM6000API", CallingConvention = CallingConvention.StdCall)]
         public static extern void SetTransformParameter(IntPtr pHandle, float fAngle, int xOffset, int yOffset, int hMirror, int vMirror, int KeepImageSize = 0);
